@@ -165,7 +165,6 @@ namespace GeneXus.Data.NTier.ADO
 
 		protected Cursor( CursorDef def ) => this.def = def;
 
-		// Values bind by position to the parameter definitions' names.
 		public void Execute( GxDataStore ds, IDataStoreHelper helper, int cursor, Object[] parms, Object[] buf )
 		{
 			using (command = ds.Command(def.Stmt))
@@ -177,6 +176,7 @@ namespace GeneXus.Data.NTier.ADO
 
 		protected abstract int Run( IDataStoreHelper helper, int cursor, Object[] buf );
 
+		// Values bind by position to the parameter definitions' names.
 		public void SetParameter( int index, Object value ) => command.Parameters.AddWithValue((string)((Object[])def.Parms[index - 1])[0], value);
 
 		public long getLong( int col ) => reader.GetInt64(col - 1);
