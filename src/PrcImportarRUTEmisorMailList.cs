@@ -85,12 +85,14 @@ namespace GeneXus.Programs
 				A1EmpresaId = P00272_A1EmpresaId[0];
 				A271ArchivoRUTEmisorOk = P00272_A271ArchivoRUTEmisorOk[0];
 				A269ArchivoRUTEmisorArchivo = P00272_A269ArchivoRUTEmisorArchivo[0];
-				// The reader opens the temporary file that holds this row's stored XML.
+				// The reader opens the temporary file that holds this row's stored XML, and closes
+				// it once the markup is read.
 				AV8xmlreader.Open(A269ArchivoRUTEmisorArchivo);
 				// Read positions the reader on the first node, so ReadRawXML returns that
 				// element's markup.
 				AV8xmlreader.Read();
 				AV13xml = AV8xmlreader.ReadRawXML();
+				AV8xmlreader.Close();
 				// Item elements written with the qualified name are renamed to the plain item name
 				// before deserializing, so FromXml sees the element name it maps to the item type.
 				AV13xml = StringUtil.StringReplace( AV13xml, "RucEmisoresMail.RucEmisoresMailItem", "RucEmisoresMailItem");

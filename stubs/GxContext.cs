@@ -161,5 +161,7 @@ namespace GeneXus.XML
 		}
 
 		public string ReadRawXML( ) => reader.ReadOuterXml();
+
+		public void Close( ) => reader.Close();
 	}
 }

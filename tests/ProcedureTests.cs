@@ -111,6 +111,8 @@ public class ImportTests
 		Assert.Equal("210000000013|N210000000013|2015-03-01 00:00:00|210000000013@cfe.uy", Row("210000000013"));
 		Assert.NotNull(Row("210000000021"));
 		Assert.Equal(1L, Ok());
+		// The temporary copy of the stored file is no longer held open.
+		Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => new FileInfo(fd).LinkTarget?.EndsWith(".tmp") == true);
 	}
 
 	[Fact]
