@@ -95,8 +95,7 @@ namespace GeneXus.Programs
 				// This flag records that a row was read, so the fallback to 1 applies only to an
 				// empty result.
 				AV13GXLvl1 = 1;
-				// The cast keeps the result a long. A stored maximum of 41 yields 42.
-				AV10ArchivoRUTEmisorMailId = (long)(A268ArchivoRUTEmisorMailId+1);
+				AV10ArchivoRUTEmisorMailId = A268ArchivoRUTEmisorMailId+1;
 				/* Exit For each command. Update data (if necessary), close cursors & exit. */
 				if (true) break;
 			}
@@ -137,7 +136,7 @@ namespace GeneXus.Programs
 					}
 				}
 			);
-			context.Gx_err = (short)(0);
+			context.Gx_err = 0;
 		}
 
 		private short AV13GXLvl1 ;

@@ -125,7 +125,7 @@ namespace GeneXus.Programs
 						context.Gx_err = 0;
 						Gx_emsg = "";
 					}
-					AV17GXV1 = (int)(AV17GXV1+1);
+					AV17GXV1 = AV17GXV1+1;
 				}
 				// The file is flagged only after every item has been sent to the database, within
 				// the same uncommitted work.
@@ -175,7 +175,7 @@ namespace GeneXus.Programs
 			A264eFacRUTEmisorDocNro = "";
 			A265eFacRUTEmisorDenominacion = "";
 			// DateTime.MinValue serves as the empty date until an item supplies one.
-			A266eFacRUTEmisorFchIni = (DateTime)(DateTime.MinValue);
+			A266eFacRUTEmisorFchIni = DateTime.MinValue;
 			A267eFacRUTEmisorMail = "";
 			Gx_emsg = "";
 			pr_default = new GeneXus.Data.NTier.DataStoreProvider(context, new prcimportarrutemisormaillist__default(),
@@ -189,7 +189,7 @@ namespace GeneXus.Programs
 					}
 				}
 			);
-			context.Gx_err = (short)(0);
+			context.Gx_err = 0;
 		}
 
 		private short A271ArchivoRUTEmisorOk ;
