@@ -126,7 +126,6 @@ namespace GeneXus.Programs
 
 		public override void initialize( )
 		{
-			scmdbuf = "";
 			P00262_A1EmpresaId = new long[1] ;
 			P00262_A268ArchivoRUTEmisorMailId = new long[1] ;
 			pr_default = new GeneXus.Data.NTier.DataStoreProvider(context, new getarchivorutemisorid__default(),
@@ -145,7 +144,6 @@ namespace GeneXus.Programs
 		private long aP1_ArchivoRUTEmisorMailId ;
 		private long A1EmpresaId ;
 		private long A268ArchivoRUTEmisorMailId ;
-		private string scmdbuf ;
 		private IDataStoreProvider pr_default ;
 		private long[] P00262_A1EmpresaId ;
 		private long[] P00262_A268ArchivoRUTEmisorMailId ;

@@ -160,7 +160,6 @@ namespace GeneXus.Programs
 
 		public override void initialize( )
 		{
-			scmdbuf = "";
 			P00272_A268ArchivoRUTEmisorMailId = new long[1] ;
 			P00272_A1EmpresaId = new long[1] ;
 			P00272_A271ArchivoRUTEmisorOk = new short[1] ;
@@ -194,12 +193,10 @@ namespace GeneXus.Programs
 
 		private short A271ArchivoRUTEmisorOk ;
 		private int AV17GXV1 ;
-		private int GX_INS44 ;
 		private long AV11empresaID ;
 		private long AV12ArchivoRUTEmisorMailId ;
 		private long A268ArchivoRUTEmisorMailId ;
 		private long A1EmpresaId ;
-		private string scmdbuf ;
 		private string A264eFacRUTEmisorDocNro ;
 		private string Gx_emsg ;
 		private string AV13xml ;
